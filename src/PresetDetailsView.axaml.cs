@@ -1,0 +1,13 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace RalneRex.Views;
+
+public partial class PresetDetailsView : UserControl
+{
+    public PresetDetailsView()
+    {
+        // Loads the markup; compiled bindings expect a PresetsViewModel DataContext.
+        InitializeComponent();
+    }
+}
