@@ -7,7 +7,7 @@ public partial class PresetDetailsView : UserControl
 {
     public PresetDetailsView()
     {
-        // Loads the markup; compiled bindings expect a PresetsViewModel DataContext.
+        // Loads the markup; compiled bindings expect a PresetsTabViewModel DataContext.
         InitializeComponent();
     }
 }
