@@ -44,6 +44,8 @@ public class YamlConfig
     {
         var writer = new StringWriter();
         stream.Save(writer, assignAnchors: false);
-        return writer.ToString();
+        // The emitter ends the document with an explicit "..." marker, which the file never had.
+        var text = writer.ToString();
+        return text.EndsWith("...\n") ? text[..^4] : text;
     }
 }

@@ -27,7 +27,7 @@ public sealed class DeviceServer : IDisposable
 
     public int Port { get; }
 
-    public DeviceServer(string root, int port, string password)
+    private DeviceServer(string root, int port, string password)
     {
         Root = root;
         this.password = password;
@@ -54,7 +54,12 @@ public sealed class DeviceServer : IDisposable
     /// <summary>The local path of a path on the device.</summary>
     public string PathOf(string devicePath) => Path.Combine(Root, devicePath.Trim('"').TrimStart('/'));
 
-    public void Dispose() => listener.Stop();
+    /// <summary>Stops serving and deletes the served copy.</summary>
+    public void Dispose()
+    {
+        listener.Stop();
+        Directory.Delete(Root, recursive: true);
+    }
 
     private async Task AcceptAsync()
     {
