@@ -7,7 +7,7 @@ namespace RalneRex.Services;
 public static class AppData
 {
     public static string Folder =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "RalneRex");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "RalneRex");
 
     /// <summary>The path of a file or folder in the app's folder, creating the folders above it.</summary>
     public static string PathOf(string name)
