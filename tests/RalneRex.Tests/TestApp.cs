@@ -45,7 +45,10 @@ public static class TestApp
     public static Task ClickAsync(this ILogical root, string content)
     {
         var button = root.GetLogicalDescendants().OfType<Button>().First(button => button.Content as string == content);
-        return ((IAsyncRelayCommand)button.Command!).ExecuteAsync(button.CommandParameter);
+        if (button.Command is IAsyncRelayCommand command)
+            return command.ExecuteAsync(button.CommandParameter);
+        button.Command!.Execute(button.CommandParameter);
+        return Task.CompletedTask;
     }
 
     /// <summary>Starts a stand-in on a copy of stubs/device/&lt;device&gt;, opens the window and connects
