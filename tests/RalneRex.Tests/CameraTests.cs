@@ -11,10 +11,8 @@ public class CameraTests
     [AvaloniaFact]
     public async Task TheCameraTabShowsMajesticYamlAndSavesItBackWithARestart()
     {
-        var (device, window) = await TestApp.ConnectAsync("camera", DeviceType.Camera);
+        var (device, view, camera) = await TestApp.OpenAsync<CameraSettingsTabView, CameraSettingsTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
-        var view = window.Find<CameraSettingsTabView>();
-        var camera = (CameraSettingsTabViewModel)view.DataContext!;
 
         Assert.Equal(("1920x1080", "60", "h265", "8"), (camera.SelectedResolution, camera.SelectedFps, camera.SelectedCodec, camera.SelectedExposure));
         Assert.Equal((true, false, true), (camera.FpvEnabled, camera.FlipEnabled, camera.RecordNoTimeEnabled));

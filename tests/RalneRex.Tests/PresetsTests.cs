@@ -17,7 +17,7 @@ namespace RalneRex.Tests;
 public class PresetsTests
 {
     /// <summary>Serves stubs/presets-repo zipped under one top folder, as the repository host does, on
-    /// 127.0.0.1, and presses Update (the first button of the tab).</summary>
+    /// 127.0.0.1, and presses Update.</summary>
     private static async Task UpdateAsync(PresetsTabView view)
     {
         var zip = new MemoryStream();
@@ -35,8 +35,12 @@ public class PresetsTests
             context.Response.Close();
         });
         Environment.SetEnvironmentVariable("PresetsArchiveUrl", $"http://127.0.0.1:{port}/presets-main.zip");
-        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)view.Find<Button>().Command!).ExecuteAsync(null);
+        await PressUpdateAsync(view);
     }
+
+    /// <summary>Update is the first button of the tab; its content is an icon and a text.</summary>
+    private static Task PressUpdateAsync(PresetsTabView view) =>
+        ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)view.Find<Button>().Command!).ExecuteAsync(null);
 
     private static PresetsTabView ShowPresetsTab(Window window)
     {
@@ -54,7 +58,7 @@ public class PresetsTests
         var view = TestApp.OpenWindow().Find<PresetsTabView>();
         var presets = (PresetsTabViewModel)view.DataContext!;
         Environment.SetEnvironmentVariable("PresetsArchiveUrl", "http://127.0.0.1:1/unreachable.zip");
-        await ((CommunityToolkit.Mvvm.Input.IAsyncRelayCommand)view.Find<Button>().Command!).ExecuteAsync(null);
+        await PressUpdateAsync(view);
         Assert.StartsWith("Presets update failed", TestApp.Get<StatusBarViewModel>().LastMessage);
 
         await UpdateAsync(view);

@@ -11,10 +11,8 @@ public class RadxaTests
     [AvaloniaFact]
     public async Task TheWfbGsTabShowsTheRadxaLinkAndSavesBothFilesWithARestart()
     {
-        var (device, window) = await TestApp.ConnectAsync("radxa", DeviceType.Radxa);
+        var (device, view, gs) = await TestApp.OpenAsync<WfbGSTabView, WfbGSTabViewModel>("radxa", DeviceType.Radxa);
         using var _ = device;
-        var view = window.Find<WfbGSTabView>();
-        var gs = (WfbGSTabViewModel)view.DataContext!;
         Assert.Equal([false, true], new[] { TestApp.Get<WfbTabViewModel>().CanConnect, gs.CanConnect });
 
         Assert.Equal(("5805 MHz [161]", "45", "BO"), (gs.SelectedFrequency, gs.SelectedPower, gs.WifiRegion));
@@ -33,10 +31,8 @@ public class RadxaTests
     [AvaloniaFact]
     public async Task GeneratingKeysThenDownloadingLeavesTheNewDroneKeyInTheKeysFolder()
     {
-        var (device, window) = await TestApp.ConnectAsync("radxa", DeviceType.Radxa);
+        var (device, view, setup) = await TestApp.OpenAsync<SetupRadxaButtonsView, SetupTabViewModel>("radxa", DeviceType.Radxa);
         using var _ = device;
-        var view = window.Find<SetupRadxaButtonsView>();
-        var setup = (SetupTabViewModel)view.DataContext!;
         Assert.True(setup.IsRadxa && !setup.IsCamera);
         var (droneKey, gsKey) = (File.ReadAllBytes(device.PathOf("/etc/drone.key")), File.ReadAllBytes(device.PathOf("/etc/gs.key")));
 

@@ -11,18 +11,11 @@ public class SetupTests
 {
     private static readonly string LocalKey = Path.Combine(TestApp.DataFolder, "RalneRex", "keys", "drone.key");
 
-    private static async Task<(DeviceStandIn.DeviceServer, SetupCameraButtonsView, SetupTabViewModel)> ConnectAsync()
-    {
-        var (device, window) = await TestApp.ConnectAsync("camera", DeviceType.Camera);
-        var view = window.Find<SetupCameraButtonsView>();
-        return (device, view, (SetupTabViewModel)view.DataContext!);
-    }
-
     [AvaloniaFact]
     public async Task DownloadingTheDroneKeyCopiesItExactlyAndTurnsTheChecksumGreen()
     {
         File.Delete(LocalKey);
-        var (device, view, setup) = await ConnectAsync();
+        var (device, view, setup) = await TestApp.OpenAsync<SetupCameraButtonsView, SetupTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
         Assert.True(setup.IsCamera && !setup.IsRadxa);
         Assert.Equal(Brushes.Red, setup.ChkSumStatusColor);
@@ -41,7 +34,7 @@ public class SetupTests
         var key = Enumerable.Range(0, 64).Select(i => (byte)(i * 7)).ToArray();
         Directory.CreateDirectory(Path.GetDirectoryName(LocalKey)!);
         File.WriteAllBytes(LocalKey, key);
-        var (device, view, setup) = await ConnectAsync();
+        var (device, view, setup) = await TestApp.OpenAsync<SetupCameraButtonsView, SetupTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
         Assert.Equal(Brushes.Red, setup.ChkSumStatusColor);
 
@@ -56,7 +49,7 @@ public class SetupTests
     public async Task WithoutALocalKeyTheChecksumIsRedAndUploadOnlySaysSo()
     {
         File.Delete(LocalKey);
-        var (device, view, setup) = await ConnectAsync();
+        var (device, view, setup) = await TestApp.OpenAsync<SetupCameraButtonsView, SetupTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
         var deviceKey = File.ReadAllBytes(device.PathOf("/etc/drone.key"));
 
@@ -74,7 +67,7 @@ public class SetupTests
     [AvaloniaFact]
     public async Task ApplyingASensorUploadsItAndPointsMajesticAtIt()
     {
-        var (device, view, setup) = await ConnectAsync();
+        var (device, view, setup) = await TestApp.OpenAsync<SetupCameraButtonsView, SetupTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
 
         await view.ClickAsync("Apply");

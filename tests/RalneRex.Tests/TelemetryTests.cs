@@ -10,17 +10,10 @@ public class TelemetryTests
 {
     private const string ConsoleLine = "console::respawn:/sbin/getty -L console 0 vt100";
 
-    private static async Task<(DeviceStandIn.DeviceServer, TelemetryTabView, TelemetryTabViewModel)> ConnectAsync()
-    {
-        var (device, window) = await TestApp.ConnectAsync("camera", DeviceType.Camera);
-        var view = window.Find<TelemetryTabView>();
-        return (device, view, (TelemetryTabViewModel)view.DataContext!);
-    }
-
     [AvaloniaFact]
     public async Task TheTelemetryTabShowsTelemetryConfAndSavesItBackWithARestart()
     {
-        var (device, view, telemetry) = await ConnectAsync();
+        var (device, view, telemetry) = await TestApp.OpenAsync<TelemetryTabView, TelemetryTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
 
         Assert.Equal(("/dev/ttyS2", "115200", "mavfwd", "20", "15", "8"), (telemetry.SelectedSerialPort, telemetry.SelectedBaudRate,
@@ -39,7 +32,7 @@ public class TelemetryTests
     [AvaloniaFact]
     public async Task EnableUart0CommentsTheConsoleLineOutAndDisableRestoresItEachOnlyOnce()
     {
-        var (device, view, _) = await ConnectAsync();
+        var (device, view, _) = await TestApp.OpenAsync<TelemetryTabView, TelemetryTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
         var original = device.Read("/etc/inittab");
 
@@ -56,7 +49,7 @@ public class TelemetryTests
     [AvaloniaFact]
     public async Task TheExtrasSetTheRouterAndTheMsposdModeAndTheRemovalDropsTheMode()
     {
-        var (device, view, telemetry) = await ConnectAsync();
+        var (device, view, telemetry) = await TestApp.OpenAsync<TelemetryTabView, TelemetryTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
 
         await view.ClickAsync("MSPOSD GS Extra");
@@ -75,7 +68,7 @@ public class TelemetryTests
     [AvaloniaFact]
     public async Task Enable40MhzSetsTheLinkBandwidthAndTheWfbTabShowsIt()
     {
-        var (device, view, _) = await ConnectAsync();
+        var (device, view, _) = await TestApp.OpenAsync<TelemetryTabView, TelemetryTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
 
         await view.ClickAsync("Enable 40Mhz");

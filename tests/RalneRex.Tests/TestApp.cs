@@ -63,5 +63,14 @@ public static class TestApp
         return (server, window);
     }
 
+    /// <summary>Connects as <see cref="ConnectAsync"/> does and returns one view with its view model.</summary>
+    public static async Task<(DeviceServer Device, TView View, TViewModel ViewModel)> OpenAsync<TView, TViewModel>(string device, DeviceType type)
+        where TView : Control
+    {
+        var (server, window) = await ConnectAsync(device, type);
+        var view = window.Find<TView>();
+        return (server, view, (TViewModel)view.DataContext!);
+    }
+
     public static string Read(this DeviceServer device, string path) => File.ReadAllText(device.PathOf(path));
 }

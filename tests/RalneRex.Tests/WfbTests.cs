@@ -14,10 +14,8 @@ public class WfbTests
     [AvaloniaFact]
     public async Task TheWfbTabShowsWfbConfAndSavesItBackWithALinkRestart()
     {
-        var (device, window) = await TestApp.ConnectAsync("camera", DeviceType.Camera);
+        var (device, view, wfb) = await TestApp.OpenAsync<WfbTabView, WfbTabViewModel>("camera", DeviceType.Camera);
         using var _ = device;
-        var view = window.Find<WfbTabView>();
-        var wfb = (WfbTabViewModel)view.DataContext!;
 
         Assert.Equal(("5805 MHz [161]", null, 20), (wfb.SelectedFrequency58String, wfb.SelectedFrequency24String, wfb.SelectedPower));
         Assert.Equal((false, true, "1500"), (wfb.SelectedStbc, wfb.SelectedLdpc, wfb.SelectedMlink));
