@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.Media;
 using RalneRex.Models;
 using RalneRex.ViewModels;
 using RalneRex.Views;
@@ -29,6 +30,10 @@ public class ConnectTests
         Assert.Equal([true, true, true, true, true, false], Tabs().Select(tab => tab.CanConnect));
         Assert.Contains("127.0.0.1", Connect.DevicesList);
         Assert.Contains("\"IpAddress\":\"127.0.0.1\"", File.ReadAllText(Path.Combine(TestApp.DataFolder, "RalneRex", "settings.json")));
+
+        for (var wait = 0; wait < 60 && Connect.IsDeviceConnected == Brushes.Red; wait++)
+            await Task.Delay(100);
+        Assert.Equal(Brushes.Green, Connect.IsDeviceConnected);
     }
 
     [AvaloniaFact]
