@@ -40,6 +40,15 @@ public class YamlConfig
             mapping.Children[new YamlScalarNode(parts[^1])] = new YamlScalarNode(value);
     }
 
+    /// <summary>Sets each dotted path in a YAML text, skipping null values, and returns the new text.</summary>
+    public static string Set(string text, params (string Path, string? Value)[] values)
+    {
+        var yaml = new YamlConfig(text);
+        foreach (var (path, value) in values)
+            yaml.Set(path, value);
+        return yaml.ToString();
+    }
+
     public override string ToString()
     {
         var writer = new StringWriter();

@@ -110,13 +110,8 @@ public partial class CameraSettingsTabViewModel : DeviceTabViewModel
     [RelayCommand]
     private Task SaveRestartMajesticAsync() => RunAsync(async () =>
     {
-        await Device.EditTextAsync(MajesticYaml, text =>
-        {
-            var yaml = new YamlConfig(text);
-            foreach (var field in Fields)
-                yaml.Set(field.Key, field.Get());
-            return yaml.ToString();
-        });
+        await Device.EditTextAsync(MajesticYaml,
+            text => YamlConfig.Set(text, Fields.Select(field => (field.Key, field.Get())).ToArray()));
         await Device.RunAsync("killall -HUP majestic");
         return "majestic.yaml saved, majestic restarted";
     });

@@ -142,15 +142,11 @@ public partial class PresetsTabViewModel : DeviceTabViewModel
     public Task ApplyPresetAsync(Preset? preset) => preset == null ? Task.CompletedTask : RunAsync(async () =>
     {
         foreach (var file in preset.FileModifications)
+        {
+            var changes = file.ChangesCollection.Select(change => (change.Key, (string?)change.Value)).ToArray();
             await Device.EditTextAsync("/etc/" + file.FileName, text =>
-            {
-                if (!file.FileName.EndsWith(".yaml"))
-                    return KeyValueConfig.Set(text, file.ChangesCollection.Select(change => (change.Key, (string?)change.Value)).ToArray());
-                var yaml = new YamlConfig(text);
-                foreach (var change in file.ChangesCollection)
-                    yaml.Set(change.Key, change.Value);
-                return yaml.ToString();
-            });
+                file.FileName.EndsWith(".yaml") ? YamlConfig.Set(text, changes) : KeyValueConfig.Set(text, changes));
+        }
         foreach (var remote in preset.AdditionalFiles)
             await Device.UploadAsync(remote, await File.ReadAllBytesAsync(Path.Combine(preset.FolderPath, Path.GetFileName(remote))));
         foreach (var file in preset.FileModifications.Where(file => Restarts.ContainsKey(file.FileName)))

@@ -136,12 +136,7 @@ public partial class SetupTabViewModel : DeviceTabViewModel
         {
             var remote = "/etc/sensors/" + sensor;
             await Device.UploadAsync(remote, await File.ReadAllBytesAsync(Path.Combine(SensorsFolder, sensor)));
-            await Device.EditTextAsync("/etc/majestic.yaml", text =>
-            {
-                var yaml = new YamlConfig(text);
-                yaml.Set("isp.sensorConfig", remote);
-                return yaml.ToString();
-            });
+            await Device.EditTextAsync("/etc/majestic.yaml", text => YamlConfig.Set(text, ("isp.sensorConfig", remote)));
             await Device.RunAsync("killall -HUP majestic");
             return $"Sensor {sensor} applied, majestic restarted";
         });
