@@ -24,6 +24,7 @@ namespace RalneRex.Views
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
