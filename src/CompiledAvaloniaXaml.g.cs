@@ -15,7 +15,7 @@ public partial class StylesBuilder
     public static void PopulateStyles(IServiceProvider serviceProvider, Styles styles)
     {
         styles.Resources.Add("CalviRelBlue", Color.FromUInt32(4283195864u));
-        ((ResourceDictionary)styles.Resources).AddDeferred("CalviRelBlueBrush", XamlClosure_1.Build_1);
+        ((ResourceDictionary)styles.Resources).AddDeferred("CalviRelBlueBrush", DeferredResources.BuildCalviRelBlueBrush);
 
         styles.Add(new Style(x => x.OfType<Window>())
         {
