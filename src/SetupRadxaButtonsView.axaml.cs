@@ -17,11 +17,9 @@ public partial class SetupRadxaButtonsView : UserControl
         // Get viewModel from service provider first.
         if (!Design.IsDesignMode)
         {
-            var viewModel = App.ServiceProvider.GetService<SetupTabViewModel>();
-
             // Setting DataContext here replaces the one this view would otherwise inherit from
             // SetupTabView.
-            DataContext = viewModel;
+            DataContext = App.ServiceProvider.GetService<SetupTabViewModel>();
         }
     }
 }

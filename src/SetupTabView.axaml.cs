@@ -18,9 +18,7 @@ public partial class SetupTabView : UserControl
         {
             // GetService returns null instead of throwing when SetupTabViewModel is unregistered,
             // which leaves the bindings without a source.
-            var viewModel = App.ServiceProvider.GetService<SetupTabViewModel>();
-
-            DataContext = viewModel;
+            DataContext = App.ServiceProvider.GetService<SetupTabViewModel>();
         }
     }
 }
